@@ -3,7 +3,6 @@ using quadario.Weather.Common;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.Experimental.Rendering;
 using Object = UnityEngine.Object;
 
 namespace quadario.Weather.StaticSkybox

@@ -74,9 +74,6 @@ namespace quadario.Weather.StaticSkybox
                     if (!result.IsSuccess)
                     {
                         cb?.Invoke(AsyncResult.GetFailed(resData.hdr + "加载失败！"));
-                        // A failed skybox load reports through both cb and loadFinish, so
-                        // loadFinish can be invoked twice.
-                        loadFinish?.Invoke(AsyncResult<StaticSkyboxModule>.GetFailed(result.ErrorMsg));
                         return;
                     }
                     try
@@ -106,7 +103,6 @@ namespace quadario.Weather.StaticSkybox
                         if (!result.IsSuccess)
                         {
                             cb?.Invoke(AsyncResult.GetFailed(resData.golobalRefGuid + "加载失败！"));
-                            loadFinish?.Invoke(AsyncResult<StaticSkyboxModule>.GetFailed(result.ErrorMsg));
                             return;
                         }
                         try
@@ -139,7 +135,7 @@ namespace quadario.Weather.StaticSkybox
                     {
                         LoadAsset(ResType.FLARE, guid, obj =>
                         {
-                            if (obj == null)
+                            if (!obj.IsSuccess)
                             {
                                 cb?.Invoke(AsyncResult.GetFailed("静态天空flare加载失败！" + guid));
                                 return;
@@ -170,7 +166,7 @@ namespace quadario.Weather.StaticSkybox
                 {
                     LoadAsset(ResType.SKY_EFFECT, tItem.guid, obj =>
                     {
-                        if (obj == null)
+                        if (!obj.IsSuccess)
                         {
                             cb?.Invoke(AsyncResult.GetFailed("静态天空特效加载失败！"));
                             return;
