@@ -50,11 +50,11 @@ namespace quadario.Weather.StaticSkybox
                     if (result.IsSuccess)
                     {
                         currentResourceData = StaticSkyboxData.LoadByJson(result.Object as string);
-                        // An incompatible version throws inside the load callback, so
-                        // loadFinishCallback is not invoked on that path.
+                        // An incompatible version is reported through loadFinishCallback.
                         if (!quadario.Weather.Common.Format.IsCompatible(currentResourceData.version))
                         {
-                            throw new Exception("版本不兼容：请使用" + currentResourceData.version + "以上版本打开！");
+                            loadFinishCallback?.Invoke(AsyncResult<IWeatherControl>.GetFailed("版本不兼容：请使用" + currentResourceData.version + "以上版本打开！"));
+                            return;
                         }
                         resourceBuilder.LoadResource(currentResourceData, moduleResult =>
                         {
@@ -87,7 +87,7 @@ namespace quadario.Weather.StaticSkybox
                         Debug.LogWarning("加载发生错误" + result.ErrorMsg);
                         loadFinishCallback?.Invoke(AsyncResult<IWeatherControl>.GetFailed(result.ErrorMsg));
                     }
-                }, null);
+                }, progressCallback);
         }
 
         public void LoadEffect(string guid)

@@ -15,13 +15,13 @@ namespace quadario.Weather.StaticSkybox
                 Debug.LogError("文件不存在:" + jsonPath);
                 return null;
             }
-            StreamReader streamReader = new StreamReader(jsonPath);
+            using StreamReader streamReader = new StreamReader(jsonPath);
             if (streamReader == null)
             {
                 Debug.LogError("文件错误:" + jsonPath);
                 return null;
             }
-            // The reader is not closed if parsing throws.
+            // The using declaration closes the reader even if parsing throws.
             var data = JsonUtility.FromJson<StaticSkyboxData>(streamReader.ReadToEnd());
             streamReader.Close();
             return data;

@@ -81,10 +81,8 @@ namespace quadario.Weather.StaticSkybox
         {
             get
             {
-                // This reads the backing field directly rather than going through
-                // RefectionProbeCtrl. It throws if neither the probe accessors nor the probe
-                // controller getter has been called yet.
-                return _refProbeCtrl.Data;
+                // Using RefectionProbeCtrl here creates the controller if it does not exist yet.
+                return RefectionProbeCtrl.Data;
             }
         }
         #endregion
@@ -134,13 +132,13 @@ namespace quadario.Weather.StaticSkybox
                 // A null or empty path only clears the stored path. The current sky is kept.
                 if (string.IsNullOrEmpty(skyboxPath)) return;
                 // Loading is asynchronous through the delegate supplied by the host. If no loader
-                // has been assigned, the path is stored but no sky is applied. If the path changes
-                // before loading finishes, the error message uses the newer path.
+                // has been assigned, the path is stored but no sky is applied. The error message
+                // names the path that failed, even if the path has changed since.
                 _loadMethod?.Invoke(ResType.Picture_CubeMap, skyboxPath, (data) =>
                 {
                     if (!data.IsSuccess)
                     {
-                        Debug.LogError(skyboxPath + "加载失败！");
+                        Debug.LogError(value + "加载失败！");
                         return;
                     }
                     // If the loaded object is not a Cubemap, null is assigned and the skybox
@@ -618,11 +616,11 @@ namespace quadario.Weather.StaticSkybox
                     StaicSkyboxLightData l = new StaicSkyboxLightData();
                     l.isEnable = ls[i].enabled;
                     l.name = ls[i].name;
-                    // Position is captured in world space, while rotation and scale are local.
-                    // When restored, the light objects are created without a parent, so these
-                    // local values then act as world values.
+                    // Position and rotation are captured in world space, while scale is local.
+                    // When restored, the light objects are created without a parent, so the
+                    // local scale then acts as a world value.
                     l.position = ls[i].transform.position;
-                    l.rotation = ls[i].transform.localEulerAngles;
+                    l.rotation = ls[i].transform.eulerAngles;
                     l.scale = ls[i].transform.localScale;
                     l.lightType = ls[i].type;
                     l.range = ls[i].range;

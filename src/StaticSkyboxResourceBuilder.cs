@@ -112,9 +112,8 @@ namespace quadario.Weather.StaticSkybox
                         }
                         catch (Exception e)
                         {
-                            // After a caught exception the code still falls through and reports
-                            // Success, so cb is invoked twice.
                             cb?.Invoke(AsyncResult.GetFailed(e.Message));
+                            return;
                         }
                         module.GolobalRefGuid = resData.golobalRefGuid;
                         cb?.Invoke(AsyncResult.Success);

@@ -45,7 +45,7 @@ namespace StaticSkybox.Tests
         }
 
         [Fact]
-        public void Open_reports_an_unknown_id_or_a_failed_asset_once_and_throws_on_newer_data()
+        public void Open_reports_an_unknown_id_or_a_failed_asset_once_also_for_newer_data()
         {
             var breaks = new Action<StaticSkyboxData>[]
             {
@@ -63,8 +63,9 @@ namespace StaticSkybox.Tests
 
             var newer = Data();
             newer.version = "99.0.0";
-            var e = Assert.Throws<Exception>(() => Builder.Open(Serve("newer", newer), r => Assert.Fail("no callback")));
-            Assert.Contains("99.0.0", e.Message);
+            AsyncResult<IWeatherControl> refused = null;
+            Builder.Open(Serve("newer", newer), r => refused = r);
+            Assert.Contains("99.0.0", refused.ErrorMsg);
         }
 
         [Fact]
@@ -109,6 +110,11 @@ namespace StaticSkybox.Tests
                 Assert.Equal(data.effects.Count, Object.FindObjectsOfType<StaticSkyEffect>().Length);
                 Builder.Close();
             }
+
+            var module = new GameObject("Module").AddComponent<StaticSkyboxModule>();
+            Assert.NotNull(module.ReflectionProbeData);
+            module.UnloadAsset();
+            Object.DestroyImmediate(module.gameObject);
         }
 
         [Fact]
@@ -126,6 +132,15 @@ namespace StaticSkybox.Tests
             Assert.Equal(2.5f, RenderSettings.skybox.GetFloat("_Exposure"));
             Assert.False(RenderSettings.fog);
             Assert.Equal("Sun", Assert.Single(Object.FindObjectsOfType<Light>()).name);
+
+            var turned = new GameObject("Turned");
+            turned.transform.localEulerAngles = new Vector3(0, 90, 0);
+            var lamp = new GameObject("Lamp").AddComponent<Light>();
+            lamp.transform.parent = turned.transform;
+            data = (StaticSkyboxData)control.GetData();
+            Object.DestroyImmediate(turned);
+            Object.DestroyImmediate(lamp.gameObject);
+            Assert.Equal(new Vector3(0, 90, 0), data.lights.Single(l => l.name == "Lamp").rotation);
         }
 
         [Fact]
