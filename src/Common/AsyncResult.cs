@@ -10,10 +10,7 @@ namespace quadario.Weather.Common
 
         public static readonly AsyncResult Success = new AsyncResult { IsSuccess = true };
 
-        public static AsyncResult GetFailed(string msg)
-        {
-            return new AsyncResult { ErrorMsg = msg };
-        }
+        public static AsyncResult GetFailed(string msg) => new AsyncResult { ErrorMsg = msg };
     }
 
     /// <summary>
@@ -23,14 +20,8 @@ namespace quadario.Weather.Common
     {
         public T Object { get; private set; }
 
-        public static AsyncResult<T> GetSuccess(T obj)
-        {
-            return new AsyncResult<T> { IsSuccess = true, Object = obj };
-        }
+        public static AsyncResult<T> GetSuccess(T obj) => new AsyncResult<T> { IsSuccess = true, Object = obj };
 
-        public static new AsyncResult<T> GetFailed(string msg)
-        {
-            return new AsyncResult<T> { ErrorMsg = msg };
-        }
+        public static new AsyncResult<T> GetFailed(string msg) => new AsyncResult<T> { ErrorMsg = msg };
     }
 }

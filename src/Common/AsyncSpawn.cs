@@ -4,8 +4,7 @@ using System.Collections.Generic;
 namespace quadario.Weather.Common
 {
     /// <summary>
-    /// Runs queued asynchronous tasks together: the done callback runs once, with success when
-    /// every task has called back success, or with the first failure.
+    /// 并行任务：全部成功或第一个失败时回调一次
     /// </summary>
     public class AsyncSpawn
     {
@@ -14,15 +13,9 @@ namespace quadario.Weather.Common
         private int _pending;
         private bool _finished;
 
-        public AsyncSpawn(Action<AsyncResult> done)
-        {
-            _done = done;
-        }
+        public AsyncSpawn(Action<AsyncResult> done) => _done = done;
 
-        public void Add(Action<Action<AsyncResult>> task)
-        {
-            _tasks.Add(task);
-        }
+        public void Add(Action<Action<AsyncResult>> task) => _tasks.Add(task);
 
         public void Do()
         {
@@ -33,10 +26,7 @@ namespace quadario.Weather.Common
                 Finish(AsyncResult.Success);
                 return;
             }
-            foreach (var task in _tasks.ToArray())
-            {
-                task(OnTaskDone);
-            }
+            foreach (var task in _tasks.ToArray()) task(OnTaskDone);
         }
 
         private void OnTaskDone(AsyncResult result)

@@ -24,10 +24,7 @@ namespace quadario.Weather.Common
         private int defaultReflectionResolution, reflectionBounces;
         private float reflectionIntensity;
 
-        /// <summary>
-        /// Keeps the scene's settings; while a saved copy waits for ReSetData, a later Open keeps
-        /// the first one.
-        /// </summary>
+        // A later Open keeps the first saved copy until ReSetData.
         internal void SaveData()
         {
             if (_saved) return;
@@ -51,9 +48,6 @@ namespace quadario.Weather.Common
             reflectionBounces = RenderSettings.reflectionBounces;
         }
 
-        /// <summary>
-        /// Gives the scene back the settings it had before the weather opened.
-        /// </summary>
         public void ReSetData()
         {
             if (!_saved) return;

@@ -9,9 +9,6 @@ namespace quadario.Weather.Common
     {
         public const string VersionStr = "1.0.0";
 
-        /// <summary>
-        /// Data of the same or an older version opens; a newer or unreadable one does not.
-        /// </summary>
         public static bool IsCompatible(string version)
         {
             return Version.TryParse(version, out var v) && v <= Version.Parse(VersionStr);

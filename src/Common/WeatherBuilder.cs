@@ -11,14 +11,8 @@ namespace quadario.Weather.Common
     {
         private static readonly Dictionary<Type, WeatherBuilder> builders = new Dictionary<Type, WeatherBuilder>();
 
-        /// <summary>
-        /// The asset loader that the game hands in once for every builder.
-        /// </summary>
         public static IAssetManager assetManager { get; set; }
 
-        /// <summary>
-        /// The start time of the latest Open; a load whose start time no longer matches is cancelled.
-        /// </summary>
         public static float loadPhaseTime;
 
         protected WeatherBuilder()
@@ -26,9 +20,6 @@ namespace quadario.Weather.Common
             builders[GetType()] = this;
         }
 
-        /// <summary>
-        /// The registered builder of type T, after T's static constructor has made it.
-        /// </summary>
         public static T Get<T>() where T : WeatherBuilder
         {
             RuntimeHelpers.RunClassConstructor(typeof(T).TypeHandle);

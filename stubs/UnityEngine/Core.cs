@@ -11,27 +11,17 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r; this.g = g; this.b = b; this.a = a;
-        }
-
-        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     public struct Vector3
     {
         public float x, y, z;
 
-        public Vector3(float x, float y, float z)
-        {
-            this.x = x; this.y = y; this.z = z;
-        }
+        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 operator +(Vector3 p, Vector3 q) => new Vector3(p.x + q.x, p.y + q.y, p.z + q.z);
         public static Vector3 operator -(Vector3 p, Vector3 q) => new Vector3(p.x - q.x, p.y - q.y, p.z - q.z);
-
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public static class Debug
@@ -41,7 +31,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
     }
 
-    // Public fields to JSON and back; a null value is not written, so a field keeps its initial value when read back.
+    // A null is not written, so a field keeps its initial value when read back.
     public static class JsonUtility
     {
         private static readonly JsonSerializerOptions options = new JsonSerializerOptions

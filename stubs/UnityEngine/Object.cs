@@ -44,15 +44,7 @@ namespace UnityEngine
             return GameObject.scene.SelectMany(go => go.components).OfType<T>().ToArray();
         }
 
-        public static GameObject Instantiate(GameObject original)
-        {
-            var copy = new GameObject(original.name);
-            copy.transform.parent = original.transform.parent;
-            copy.transform.localPosition = original.transform.localPosition;
-            copy.transform.localEulerAngles = original.transform.localEulerAngles;
-            copy.transform.localScale = original.transform.localScale;
-            return copy;
-        }
+        public static GameObject Instantiate(GameObject original) => new GameObject(original.name);
     }
 
     public class GameObject : Object
@@ -98,9 +90,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
-    public class MonoBehaviour : Behaviour
-    {
-    }
+    public class MonoBehaviour : Behaviour { }
 
     // A world value is the parent's plus the local one; rotation and scale are not composed.
     public class Transform : Component

@@ -10,26 +10,17 @@ namespace UnityEngine
         public static Shader Find(string name) => name == "Skybox/Cubemap" ? new Shader { name = name } : null;
     }
 
-    public class Texture : Object
-    {
-    }
+    public class Texture : Object { }
 
-    public class Cubemap : Texture
-    {
-    }
+    public class Cubemap : Texture { }
 
-    public class Flare : Object
-    {
-    }
+    public class Flare : Object { }
 
     public class Material : Object
     {
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
-        public Material(Shader shader)
-        {
-            name = shader.name;
-        }
+        public Material(Shader shader) { }
 
         public void SetTexture(string property, Texture value) => properties[property] = value;
         public void SetFloat(string property, float value) => properties[property] = value;
@@ -42,23 +33,23 @@ namespace UnityEngine
 
     public static class RenderSettings
     {
-        public static Material skybox { get; set; }
-        public static AmbientMode ambientMode { get; set; }
-        public static float ambientIntensity { get; set; }
-        public static Color ambientLight { get; set; }
-        public static Color ambientEquatorColor { get; set; }
-        public static Color ambientGroundColor { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static FogMode fogMode { get; set; }
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; }
-        public static float fogDensity { get; set; }
-        public static DefaultReflectionMode defaultReflectionMode { get; set; }
-        public static Texture customReflection { get; set; }
-        public static int defaultReflectionResolution { get; set; }
-        public static float reflectionIntensity { get; set; }
-        public static int reflectionBounces { get; set; }
+        public static Material skybox;
+        public static AmbientMode ambientMode;
+        public static float ambientIntensity;
+        public static Color ambientLight;
+        public static Color ambientEquatorColor;
+        public static Color ambientGroundColor;
+        public static bool fog;
+        public static Color fogColor;
+        public static FogMode fogMode;
+        public static float fogStartDistance;
+        public static float fogEndDistance;
+        public static float fogDensity;
+        public static DefaultReflectionMode defaultReflectionMode;
+        public static Texture customReflection;
+        public static int defaultReflectionResolution;
+        public static float reflectionIntensity;
+        public static int reflectionBounces;
     }
 
     public enum FogMode { Linear, Exponential, ExponentialSquared }
@@ -68,44 +59,44 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public LightType type { get; set; }
-        public float range { get; set; }
-        public float spotAngle { get; set; }
-        public Color color { get; set; }
-        public float intensity { get; set; }
-        public float bounceIntensity { get; set; }
-        public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; }
-        public LightShadowResolution shadowResolution { get; set; }
-        public float shadowBias { get; set; }
-        public float shadowNormalBias { get; set; }
-        public float shadowNearPlane { get; set; }
-        public float cookieSize { get; set; }
-        public Flare flare { get; set; }
-        public LightRenderMode renderMode { get; set; }
-        public int cullingMask { get; set; }
+        public LightType type;
+        public float range;
+        public float spotAngle;
+        public Color color;
+        public float intensity;
+        public float bounceIntensity;
+        public LightShadows shadows;
+        public float shadowStrength;
+        public LightShadowResolution shadowResolution;
+        public float shadowBias;
+        public float shadowNormalBias;
+        public float shadowNearPlane;
+        public float cookieSize;
+        public Flare flare;
+        public LightRenderMode renderMode;
+        public int cullingMask;
     }
 
     public class ReflectionProbe : Behaviour
     {
-        public Color backgroundColor { get; set; }
-        public float blendDistance { get; set; }
-        public bool boxProjection { get; set; }
-        public Vector3 center { get; set; }
-        public ReflectionProbeClearFlags clearFlags { get; set; }
-        public int cullingMask { get; set; }
-        public float farClipPlane { get; set; }
-        public bool hdr { get; set; }
-        public int importance { get; set; }
-        public float intensity { get; set; }
-        public ReflectionProbeMode mode { get; set; }
-        public float nearClipPlane { get; set; }
-        public ReflectionProbeRefreshMode refreshMode { get; set; }
-        public int resolution { get; set; }
-        public float shadowDistance { get; set; }
-        public Vector3 size { get; set; }
-        public ReflectionProbeTimeSlicingMode timeSlicingMode { get; set; }
-        public Texture customBakedTexture { get; set; }
+        public Color backgroundColor;
+        public float blendDistance;
+        public bool boxProjection;
+        public Vector3 center;
+        public ReflectionProbeClearFlags clearFlags;
+        public int cullingMask;
+        public float farClipPlane;
+        public bool hdr;
+        public int importance;
+        public float intensity;
+        public ReflectionProbeMode mode;
+        public float nearClipPlane;
+        public ReflectionProbeRefreshMode refreshMode;
+        public int resolution;
+        public float shadowDistance;
+        public Vector3 size;
+        public ReflectionProbeTimeSlicingMode timeSlicingMode;
+        public Texture customBakedTexture;
     }
 }
 
