@@ -159,11 +159,9 @@ namespace quadario.Weather.StaticSkybox
             var effects = resData.effects;
             foreach (var item in effects)
             {
-                // The item is copied so that each deferred task uses its own effect data.
-                var tItem = item;
                 asyncSpawn.Add(cb =>
                 {
-                    LoadAsset(ResType.SKY_EFFECT, tItem.guid, obj =>
+                    LoadAsset(ResType.SKY_EFFECT, item.guid, obj =>
                     {
                         if (!obj.IsSuccess)
                         {
@@ -172,7 +170,7 @@ namespace quadario.Weather.StaticSkybox
                         }
                         var effect = GameObject.Instantiate(obj.Object as GameObject);
 
-                        module.EffectsCtrl.SetData(effect, tItem);
+                        module.EffectsCtrl.SetData(effect, item);
                         cb?.Invoke(AsyncResult.Success);
                         Debug.Log(effects.Count);
                     });
