@@ -596,7 +596,7 @@ namespace quadario.Weather.StaticSkybox
         }
         #endregion
 
-        private List<Light> usedPools = new List<Light>();
+        private List<Light> usedLights = new List<Light>();
         /// <summary>
         /// 场景光照
         /// </summary>
@@ -651,13 +651,13 @@ namespace quadario.Weather.StaticSkybox
             set
             {
                 //清除启用的部分
-                for(int i = 0; i < usedPools.Count; i++)
+                for(int i = 0; i < usedLights.Count; i++)
                 {
                     // The null check uses Unity's overloaded equality, so lights whose objects
                     // were already destroyed elsewhere are skipped instead of throwing.
-                    if (usedPools[i]) Destroy(usedPools[i].gameObject);
+                    if (usedLights[i]) Destroy(usedLights[i].gameObject);
                 }
-                usedPools.Clear();
+                usedLights.Clear();
 
 
                 for(int i = 0, count = value.Count; i < count; i++)
@@ -687,7 +687,7 @@ namespace quadario.Weather.StaticSkybox
                     if(value[i].flareGuid!=null && _flares.ContainsKey(value[i].flareGuid)) l.flare = _flares[value[i].flareGuid];
                     l.renderMode = value[i].renderMode;
                     l.cullingMask = value[i].cullingMask;
-                    usedPools.Add(l);
+                    usedLights.Add(l);
                 }
             }
         }
@@ -781,9 +781,9 @@ namespace quadario.Weather.StaticSkybox
                 Destroy(skyboxMaterial);
             }
             //清除使用的光照
-            for (int i = 0, count = usedPools.Count; i < count; i++)
+            for (int i = 0, count = usedLights.Count; i < count; i++)
             {
-                if (usedPools[i]) Destroy(usedPools[i].gameObject);
+                if (usedLights[i]) Destroy(usedLights[i].gameObject);
             }
             //反射探针
             if (RefectionProbeCtrl.Probe)
@@ -795,7 +795,7 @@ namespace quadario.Weather.StaticSkybox
             // created.
             ClearEffect();
 
-            usedPools.Clear();
+            usedLights.Clear();
 
             _flares.Clear();
         }
