@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Shader : Object
     {
         // Only the built-in skybox shader is known; any other name gives null.
-        public static Shader Find(string name) => name == "Skybox/Cubemap" ? new Shader { name = name } : null;
+        public static Shader Find(string name) => name == "Skybox/Cubemap" ? new Shader() : null;
     }
 
     public class Texture : Object { }
@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public Texture GetTexture(string property) => properties.TryGetValue(property, out var v) ? (Texture)v : null;
         public float GetFloat(string property) => properties.TryGetValue(property, out var v) ? (float)v : 0;
-        public Color GetColor(string property) => properties.TryGetValue(property, out var v) ? (Color)v : default;
     }
 
     public static class RenderSettings
